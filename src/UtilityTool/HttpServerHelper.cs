@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -155,7 +157,7 @@ namespace UtilityTool
         /// <returns></returns>
         private string MakeResponse(string apiStatus, string apiReturn = null)
         {
-           return "";
+           return JsonConvert.SerializeObject(new { apiStatus = apiStatus, apiReturn = apiReturn });
         }
 
         /// <summary>
@@ -165,7 +167,8 @@ namespace UtilityTool
         /// <returns></returns>
         private string HandleRequestData(string data)
         {
-            return "";
+            JToken.Parse(data);
+            return MakeResponse("success", data);
         }
 
 
