@@ -32,12 +32,12 @@ namespace UtilityTool
                 httpListener = new HttpListener();
             }
             httpListener.AuthenticationSchemes = AuthenticationSchemes.Anonymous;//匿名验证授权
-            httpListener.Prefixes.Add(string.Format("http://*:{0}/", port));
+            httpListener.Prefixes.Add(string.Format("http://localhost:{0}/", port));
         }
         //移除监听端口
         public void RemovePort(int port)
         {
-            httpListener.Prefixes.Remove(string.Format("http://*:{0}/", port));
+            httpListener.Prefixes.Remove(string.Format("http://localhost:{0}/", port));
         }
 
         public void Close()
@@ -126,19 +126,33 @@ namespace UtilityTool
             }
             else
             {
-                var path = GetQueryString(request.Url.Query)["f"];
-
-                var ext = Path.GetExtension(path).Replace(".","");
-                if (string.IsNullOrEmpty(ext))
+                try
                 {
-                    response.ContentType = "image/bmp";
-                }
-                else
-                {
-                    response.ContentType ="image/"+ ext; 
-                }
+                    //只读程序目录下的文件
+                    var root = AppDomain.CurrentDomain.BaseDirectory;
+                    var path = Path.GetFullPath(Path.Combine(root, GetQueryString(request.Url.Query)["f"]));
+                    if (!path.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                    {
+                        throw new UnauthorizedAccessException(path);
+                    }
 
-                content= File.ReadAllBytes(path);
+                    var ext = Path.GetExtension(path).Replace(".","");
+                    if (string.IsNullOrEmpty(ext))
+                    {
+                        response.ContentType = "image/bmp";
+                    }
+                    else
+                    {
+                        response.ContentType ="image/"+ ext; 
+                    }
+
+                    content= File.ReadAllBytes(path);
+                }
+                catch (Exception ex)
+                {
+                    response.ContentType = "application/json";
+                    content = Encoding.UTF8.GetBytes(MakeResponse(string.Format("读取文件失败：{0}", ex.Message)));
+                }
             }
 
             response.StatusCode = 200;
@@ -241,7 +255,7 @@ namespace UtilityTool
                         }
                         if ((i == (count - 1)) && (queryString[i] == '&'))
                         {
-                            result[key] = string.Empty;
+                            result[string.Empty] = string.Empty;
                         }
                     }
                 }
@@ -261,7 +275,7 @@ namespace UtilityTool
                 string code = HttpUtility.UrlDecode(str.ToUpper(), utf8);
                 //将已经解码的字符再次进行编码
                 string encode = HttpUtility.UrlEncode(code, utf8).ToUpper();
-                if (str == encode)
+                if (str.ToUpper() == encode)
                     encoding = Encoding.UTF8;
                 else
                     encoding = Encoding.GetEncoding("gb2312");//"GB2312"

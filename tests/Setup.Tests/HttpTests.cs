@@ -19,7 +19,7 @@ namespace Setup.Tests
 
         private readonly string _url;
 
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly string _dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Guid.NewGuid().ToString("N"));
 
         public HttpTests()
         {
@@ -56,6 +56,24 @@ namespace Setup.Tests
         }
 
         [Fact]
+        public void Get_OutsideTheProgramFolderOrWithoutAFile_AnswersTheFailure()
+        {
+            string outside = Path.GetTempFileName();
+            try
+            {
+                foreach (string query in new[] { "?f=" + Uri.EscapeDataString(outside), "?x=1" })
+                {
+                    JObject failed = JObject.Parse(HttpHelper.PostHtml(_url + query, "", Encoding.UTF8, null, null, false, 2));
+                    Assert.StartsWith("读取文件失败：", (string)failed["apiStatus"]);
+                }
+            }
+            finally
+            {
+                File.Delete(outside);
+            }
+        }
+
+        [Fact]
         public void PostHtmlOfT_AsAGet_AppendsTheFieldsAndParsesTheAnswer()
         {
             string path = Path.Combine(_dir, "a.json");
@@ -81,9 +99,10 @@ namespace Setup.Tests
         [Fact]
         public void GetQueryString_DecodesUtf8AndGb2312()
         {
-            var query = HttpServerHelper.GetQueryString("?u=%E4%BD%A0%E5%A5%BD&g=%C4%E3%BA%C3");
+            var query = HttpServerHelper.GetQueryString("?u=%E4%BD%A0%E5%A5%BD&l=%e4%bd%a0%e5%a5%bdab&g=%C4%E3%BA%C3");
 
             Assert.Equal("你好", query["u"]);
+            Assert.Equal("你好ab", query["l"]);
             Assert.Equal("你好", query["g"]);
         }
     }
