@@ -125,6 +125,7 @@ namespace UtilityTool
                 resp = (HttpWebResponse)req.GetResponse();
 
                 html = new StreamReader(resp.GetResponseStream()).ReadToEnd();
+                resp.Close();
 
                 return html;
             }
