@@ -13,6 +13,8 @@ namespace Setup
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            // Ends the QR polling thread.
+            _isRunTimer = false;
             if (disposing && (components != null))
             {
                 components.Dispose();

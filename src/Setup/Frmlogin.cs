@@ -55,7 +55,14 @@ namespace Setup
         {
             while(_isRunTimer)
             {
-                CheckQrCodeLogin();
+                try
+                {
+                    CheckQrCodeLogin();
+                }
+                catch (Exception)
+                {
+                    // A failed check is retried on the next pass.
+                }
                 // Each check blocks this loop, so the real interval is one second plus the request
                 // time.
                 Thread.Sleep(1000);
@@ -75,7 +82,12 @@ namespace Setup
             string url = HttpHelper.UrlCombine(_ip, "/login_code_image.aspx?rn=" + DateTime.Now.Ticks.ToString());
             var stream = httpGetClient.DownloadStream(url);
             Image img = Image.FromStream(stream);
+            Image old = picYzm.Image;
             picYzm.Image = img;
+            if (old != null)
+            {
+                old.Dispose();
+            }
         }
 
         /// <summary>
@@ -111,30 +123,38 @@ namespace Setup
             if (_isSetGqEwm)
             {
                 _isStartEwm = true;
-                string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
-                string appName = "WPS";
-                SetMac();
-                var arg = new { appName = appName, mac = _mac, trancode = "GetLoginQrcode" };
-                string argJson = JsonConvert.SerializeObject(arg);
-                var resultJson = HttpHelper.PostHtml(url, argJson, System.Text.Encoding.UTF8, null, null, true, 60);
-                var resultObj = JsonConvert.DeserializeObject<ResultModel<QrCodeModel>>(resultJson);
-                if (resultObj.success)
+                try
                 {
-                    string base64 = resultObj.data.base64;
-                    // Strips a data URI prefix, e.g. "data:image/png;base64,AAAA" becomes "AAAA",
-                    // which Convert.FromBase64String needs.
-                    if (base64.Contains(","))
+                    string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
+                    string appName = "WPS";
+                    SetMac();
+                    var arg = new { appName = appName, mac = _mac, trancode = "GetLoginQrcode" };
+                    string argJson = JsonConvert.SerializeObject(arg);
+                    var resultJson = HttpHelper.PostHtml(url, argJson, System.Text.Encoding.UTF8, null, null, true, 60);
+                    var resultObj = JsonConvert.DeserializeObject<ResultModel<QrCodeModel>>(resultJson);
+                    if (resultObj.success)
                     {
-                        base64 = base64.Substring(base64.IndexOf(",") + 1);
-                    }
+                        string base64 = resultObj.data.base64;
+                        // Strips a data URI prefix, e.g. "data:image/png;base64,AAAA" becomes "AAAA",
+                        // which Convert.FromBase64String needs.
+                        if (base64.Contains(","))
+                        {
+                            base64 = base64.Substring(base64.IndexOf(",") + 1);
+                        }
 
-                    _ewm = ToImage(base64);
-                    // Valid for one minute from receipt, by the local clock.
-                    _ewmYxq = DateTime.Now.AddMinutes(1);
-                    _isSetGqEwm = false;
-                    picEwm.Image = _ewm;
-                    // The id is assigned last; the poller does nothing until it is non-empty.
-                    _qrCodeId = resultObj.data.id;
+                        _ewm = ToImage(base64);
+                        // Valid for one minute from receipt, by the local clock.
+                        _ewmYxq = DateTime.Now.AddMinutes(1);
+                        _isSetGqEwm = false;
+                        MyInvoke(new MyAction(() => {
+                            picEwm.Image = _ewm;
+                        }));
+                        // The id is assigned last; the poller does nothing until it is non-empty.
+                        _qrCodeId = resultObj.data.id;
+                    }
+                }
+                catch (Exception)
+                {
                 }
 
                 _isStartEwm = false;
@@ -222,6 +242,8 @@ namespace Setup
 
                     // 绘制文字
                     g.DrawString(overlayText, font, textBrush, x, y);
+                    font.Dispose();
+                    shadowBrush.Dispose();
 
                     // Leaving the using block disposes only the Graphics, not the returned bitmap.
                     return watermarkedImage;
@@ -391,30 +413,41 @@ namespace Setup
             // waiting.
             _msg = " ";
 
-            string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
+            try
+            {
+                string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
 
-            SetMac();
-            var arg = new { username = username, password = pwd, code = code, mac = _mac, trancode = "Login" };
-            string argJson = JsonConvert.SerializeObject(arg);
-            var resultJson = HttpHelper.PostHtml(url, argJson, System.Text.Encoding.UTF8, cookies, null, true, 60);
-            var resultObj = JsonConvert.DeserializeObject<ResultModel<LoginUserModel>>(resultJson);
-            _msg = "";
-            if (resultObj.success)
-            {
-                MyInvoke(new MyAction(() => {
-                    this.Token = resultObj.data.token;
-                    this.PiKey = resultObj.data.prKey;
-                    this.btnLogin.Enabled = true;
-                    this.DialogResult = DialogResult.OK;
-                })) ;
+                SetMac();
+                var arg = new { username = username, password = pwd, code = code, mac = _mac, trancode = "Login" };
+                string argJson = JsonConvert.SerializeObject(arg);
+                var resultJson = HttpHelper.PostHtml(url, argJson, System.Text.Encoding.UTF8, cookies, null, true, 60);
+                var resultObj = JsonConvert.DeserializeObject<ResultModel<LoginUserModel>>(resultJson);
+                _msg = "";
+                if (resultObj.success)
+                {
+                    MyInvoke(new MyAction(() => {
+                        this.Token = resultObj.data.token;
+                        this.PiKey = resultObj.data.prKey;
+                        this.btnLogin.Enabled = true;
+                        this.DialogResult = DialogResult.OK;
+                    })) ;
+                }
+                else
+                {
+                    MyInvoke(new MyAction(() => {
+                        this.btnLogin.Enabled = true;
+                        MessageBox.Show(this, resultObj.msg, this.Text, MessageBoxButtons.OK);
+                        // A new captcha is loaded after every failed attempt.
+                        RefreshYzm();
+                    }));
+                }
             }
-            else
+            catch (Exception ex)
             {
+                _msg = "";
                 MyInvoke(new MyAction(() => {
                     this.btnLogin.Enabled = true;
-                    MessageBox.Show(this, resultObj.msg, this.Text, MessageBoxButtons.OK);
-                    // A new captcha is loaded after every failed attempt.
-                    RefreshYzm();
+                    MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK);
                 }));
             }
         }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -84,9 +85,11 @@ namespace Setup.Tests
             Frmlogin form = null;
             _thread = new Thread(() =>
             {
-                form = new Frmlogin();
-                form.Shown += (s, e) => shown.Set();
-                _result = form.ShowDialog();
+                using (form = new Frmlogin())
+                {
+                    form.Shown += (s, e) => shown.Set();
+                    _result = form.ShowDialog();
+                }
             });
             _thread.SetApartmentState(ApartmentState.STA);
             _thread.Start();
@@ -138,7 +141,7 @@ namespace Setup.Tests
             return _result;
         }
 
-        /// <summary>Closes the dialog and ends its QR poller, which the program's exit would end.</summary>
+        /// <summary>Closes the dialog; disposing it ends its QR poller.</summary>
         public void Dispose()
         {
             if (_thread.IsAlive)
@@ -146,14 +149,22 @@ namespace Setup.Tests
                 Form.BeginInvoke(new Action(Form.Close));
                 _thread.Join(Wait.Timeout);
             }
-            SetField("_isRunTimer", false);
-            ((Thread)typeof(Frmlogin).GetField("_threadTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)).Join(Wait.Timeout);
+            Assert.True(((Thread)typeof(Frmlogin).GetField("_threadTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)).Join(Wait.Timeout));
         }
     }
 
     public class LoginTests : IClassFixture<LoginServerProcess>
     {
         private readonly LoginServerProcess _server;
+
+        /// <summary>An address where no server listens.</summary>
+        private static string DeadUrl()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            free.Stop();
+            return "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+        }
 
         public LoginTests(LoginServerProcess server)
         {
@@ -220,22 +231,56 @@ namespace Setup.Tests
         }
 
         [Fact]
-        public void QrLogin_OnceTheCodeIsConfirmed_ReturnsThatLoginsToken()
+        public void PasswordLogin_WhenTheServerIsDown_ShowsTheFailureAndReenablesTheButton()
         {
             using (LoginDialog dialog = new LoginDialog())
             {
-                dialog.Click("btnSmdl");
-                string[] qrcode = _server.Next("qrcode");
-                Assert.True(dialog.Ui(() => dialog.Find<Panel>("pnlSmdl").Visible && !dialog.Find<Panel>("pnlPwd").Visible));
-                Wait.For(() => dialog.Find<PictureBox>("picEwm").Image != null);
-                dialog.Click("btnMmdl");
-                Wait.For(() => dialog.Ui(() => dialog.Find<Panel>("pnlPwd").Visible && !dialog.Find<Panel>("pnlSmdl").Visible));
+                dialog.SetField("_ip", DeadUrl());
+                dialog.Type("txtUser", "admin");
+                dialog.Type("txtPwd", "admin123");
+                dialog.Type("txtYzm", "0000");
+                dialog.Click("btnLogin");
 
-                Assert.Equal("OK", new WebClient().DownloadString(qrcode[4]));
-                string[] login = _server.Next("qrlogin");
-                Assert.Equal(DialogResult.OK, dialog.Result());
-                Assert.Equal("token=" + dialog.Form.Token, login[2]);
-                Assert.Equal("prKey=" + dialog.Form.PiKey, login[3]);
+                Assert.Equal("连接", dialog.CloseMessageBox());
+                Assert.True(dialog.Ui(() => dialog.Find<Panel>("btnLogin").Enabled));
+            }
+        }
+
+        [Fact]
+        public void QrLogin_OnceTheCodeIsConfirmed_ReturnsThatLoginsToken()
+        {
+            // As under a debugger: a control touched off its UI thread throws.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                using (LoginDialog dialog = new LoginDialog())
+                {
+                    // While the server is down the fetch fails; a click on the code fetches again.
+                    dialog.SetField("_ip", DeadUrl());
+                    dialog.Click("btnSmdl");
+                    Thread.Sleep(1000);
+                    dialog.SetField("_ip", Properties.ResourcesConfig.DownLoadPath);
+                    dialog.Click("picEwm");
+                    string[] qrcode = _server.Next("qrcode");
+                    Assert.True(dialog.Ui(() => dialog.Find<Panel>("pnlSmdl").Visible && !dialog.Find<Panel>("pnlPwd").Visible));
+                    Wait.For(() => dialog.Find<PictureBox>("picEwm").Image != null);
+                    dialog.Click("btnMmdl");
+                    Wait.For(() => dialog.Ui(() => dialog.Find<Panel>("pnlPwd").Visible && !dialog.Find<Panel>("pnlSmdl").Visible));
+
+                    // Checks that fail while the server is down are tried again.
+                    dialog.SetField("_ip", DeadUrl());
+                    Thread.Sleep(2500);
+                    dialog.SetField("_ip", Properties.ResourcesConfig.DownLoadPath);
+                    Assert.Equal("OK", new WebClient().DownloadString(qrcode[4]));
+                    string[] login = _server.Next("qrlogin");
+                    Assert.Equal(DialogResult.OK, dialog.Result());
+                    Assert.Equal("token=" + dialog.Form.Token, login[2]);
+                    Assert.Equal("prKey=" + dialog.Form.PiKey, login[3]);
+                }
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
             }
         }
 
