@@ -46,12 +46,12 @@ namespace Setup
         {
             _isRunTimer = true;
             // Background thread, so it does not keep the process alive after the dialog closes.
-            _threadTimer = new Thread(PorcessTimer);
+            _threadTimer = new Thread(ProcessTimer);
             _threadTimer.IsBackground = true;
             _threadTimer.Start();
         }
 
-        private void PorcessTimer()
+        private void ProcessTimer()
         {
             while(_isRunTimer)
             {

@@ -81,7 +81,7 @@ namespace UtilityTool
             {
                 Receive();
                 var context = httpListener.EndGetContext(ar);
-                Dispather(context);
+                Dispatch(context);
             }
             catch
             {
@@ -92,7 +92,7 @@ namespace UtilityTool
         /// 调度
         /// </summary>
         /// <param name="context"></param>
-        private void Dispather(HttpListenerContext context)
+        private void Dispatch(HttpListenerContext context)
         {   
             var request = context.Request;
             var response = context.Response;
