@@ -15,12 +15,6 @@ namespace Code
 
         public object dicts { get; set; }
 
-        private bool _success
-        {
-            get { return _success; }
-            set { _success = value; }
-        }
-
         public bool success { get; set; }
 
         public int status { get; set; }
