@@ -256,7 +256,7 @@ namespace Setup
             return null;
         }
 
-        public void RefreshQrCodeSync()
+        public void RefreshQrCodeAsync()
         {
             if (!_isStartEwm)
             {
@@ -292,7 +292,7 @@ namespace Setup
             this.pictureBox1.Image = Properties.Resources.login2;
             if (_ewm == null)
             {
-                RefreshQrCodeSync();
+                RefreshQrCodeAsync();
             }
         }
 
@@ -508,7 +508,7 @@ namespace Setup
         private void picEwm_Click(object sender, EventArgs e)
         {
             // Ignored while the current code is still valid.
-            RefreshQrCodeSync();
+            RefreshQrCodeAsync();
         }
     }
 }
