@@ -28,13 +28,13 @@ namespace Setup
             // Shared by the captcha download and the password login so the server can match the
             // typed code to the image it served; the QR requests send no cookies.
             cookies = new CookieContainer();
-            _ip = Properties.ResourcesConfig.DownLoadPath;
+            _serverUrl = Properties.ResourcesConfig.DownLoadPath;
             InitTimer();
         }
 
         private CookieContainer cookies = null;
 
-        private string _ip = string.Empty;
+        private string _serverUrl = string.Empty;
 
         private string _mac = "";
 
@@ -79,7 +79,7 @@ namespace Setup
         {
             HttpGetClient httpGetClient = new HttpGetClient(cookies);
             // The tick count makes each URL unique, so a cached captcha image is not reused.
-            string url = HttpHelper.UrlCombine(_ip, "/login_code_image.aspx?rn=" + DateTime.Now.Ticks.ToString());
+            string url = HttpHelper.UrlCombine(_serverUrl, "/login_code_image.aspx?rn=" + DateTime.Now.Ticks.ToString());
             var stream = httpGetClient.DownloadStream(url);
             Image img = Image.FromStream(stream);
             Image old = picYzm.Image;
@@ -125,7 +125,7 @@ namespace Setup
                 _isStartEwm = true;
                 try
                 {
-                    string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
+                    string url = HttpHelper.UrlCombine(_serverUrl, "wps_api/login.aspx");
                     string appName = "WPS";
                     SetMac();
                     var arg = new { appName = appName, mac = _mac, trancode = "GetLoginQrcode" };
@@ -172,7 +172,7 @@ namespace Setup
                     // Local copy so one request uses one id even if a refresh replaces the field
                     // meanwhile.
                     string qrCodeId = _qrCodeId;
-                    string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
+                    string url = HttpHelper.UrlCombine(_serverUrl, "wps_api/login.aspx");
                     var arg = new { qrCodeId = qrCodeId, trancode = "CheckQrCodeLogin" };
                     string argJson = JsonConvert.SerializeObject(arg);
                     var resultJson = HttpHelper.PostHtml(url, argJson, System.Text.Encoding.UTF8, null, null, true, 60);
@@ -415,7 +415,7 @@ namespace Setup
 
             try
             {
-                string url = HttpHelper.UrlCombine(_ip, "wps_api/login.aspx");
+                string url = HttpHelper.UrlCombine(_serverUrl, "wps_api/login.aspx");
 
                 SetMac();
                 var arg = new { username = username, password = pwd, code = code, mac = _mac, trancode = "Login" };

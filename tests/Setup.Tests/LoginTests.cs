@@ -235,7 +235,7 @@ namespace Setup.Tests
         {
             using (LoginDialog dialog = new LoginDialog())
             {
-                dialog.SetField("_ip", DeadUrl());
+                dialog.SetField("_serverUrl", DeadUrl());
                 dialog.Type("txtUser", "admin");
                 dialog.Type("txtPwd", "admin123");
                 dialog.Type("txtYzm", "0000");
@@ -256,10 +256,10 @@ namespace Setup.Tests
                 using (LoginDialog dialog = new LoginDialog())
                 {
                     // While the server is down the fetch fails; a click on the code fetches again.
-                    dialog.SetField("_ip", DeadUrl());
+                    dialog.SetField("_serverUrl", DeadUrl());
                     dialog.Click("btnSmdl");
                     Thread.Sleep(1000);
-                    dialog.SetField("_ip", Properties.ResourcesConfig.DownLoadPath);
+                    dialog.SetField("_serverUrl", Properties.ResourcesConfig.DownLoadPath);
                     dialog.Click("picEwm");
                     string[] qrcode = _server.Next("qrcode");
                     Assert.True(dialog.Ui(() => dialog.Find<Panel>("pnlSmdl").Visible && !dialog.Find<Panel>("pnlPwd").Visible));
@@ -268,9 +268,9 @@ namespace Setup.Tests
                     Wait.For(() => dialog.Ui(() => dialog.Find<Panel>("pnlPwd").Visible && !dialog.Find<Panel>("pnlSmdl").Visible));
 
                     // Checks that fail while the server is down are tried again.
-                    dialog.SetField("_ip", DeadUrl());
+                    dialog.SetField("_serverUrl", DeadUrl());
                     Thread.Sleep(2500);
-                    dialog.SetField("_ip", Properties.ResourcesConfig.DownLoadPath);
+                    dialog.SetField("_serverUrl", Properties.ResourcesConfig.DownLoadPath);
                     Assert.Equal("OK", new WebClient().DownloadString(qrcode[4]));
                     string[] login = _server.Next("qrlogin");
                     Assert.Equal(DialogResult.OK, dialog.Result());
