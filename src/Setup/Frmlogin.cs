@@ -126,9 +126,8 @@ namespace Setup
                 try
                 {
                     string url = HttpHelper.UrlCombine(_serverUrl, "wps_api/login.aspx");
-                    string appName = "WPS";
                     SetMac();
-                    var arg = new { appName = appName, mac = _mac, trancode = "GetLoginQrcode" };
+                    var arg = new { appName = "WPS", mac = _mac, trancode = "GetLoginQrcode" };
                     string argJson = JsonConvert.SerializeObject(arg);
                     var resultJson = HttpHelper.PostHtml(url, argJson, System.Text.Encoding.UTF8, null, null, true, 60);
                     var resultObj = JsonConvert.DeserializeObject<ResultModel<QrCodeModel>>(resultJson);
@@ -179,8 +178,7 @@ namespace Setup
                     var resultObj = JsonConvert.DeserializeObject<ResultModel<LoginUserModel>>(resultJson);
                     if (resultObj.success)
                     {
-                        bool isLogin = resultObj.data.isLogin;
-                        if (isLogin)
+                        if (resultObj.data.isLogin)
                         {
                             this.Token = resultObj.data.token;
                             this.PiKey = resultObj.data.prKey;
@@ -394,8 +392,7 @@ namespace Setup
             byte[] arr = Convert.FromBase64String(base64);
             // The stream stays open because GDI+ reads from it for the image's lifetime.
             MemoryStream ms = new MemoryStream(arr, 0, arr.Length);
-            Image img = Image.FromStream(ms);
-            return img;
+            return Image.FromStream(ms);
         }
 
         private void SetMac()
